@@ -1,0 +1,18 @@
+using System;
+using System.Windows;
+
+namespace GarreTro {
+    public static class ExceptionTools {
+        public static void Dump(UnhandledExceptionEventArgs ea, ExceptionToolsStr.DumpType dumpType, string fileName) {
+            // Non-Exception objects thrown from other languages are silently ignored.
+            if (ea.ExceptionObject is Exception e) Dump(e, ea.IsTerminating, dumpType, fileName);
+        }
+
+        public static void Dump(Exception e, bool isTerminating, ExceptionToolsStr.DumpType dumpType, string fileName) {
+            // Only the message-box dump types have any effect; other types do nothing.
+            if (dumpType == ExceptionToolsStr.DumpType.MsgBoxException || dumpType == ExceptionToolsStr.DumpType.MsgBoxExitProgram) {
+                MessageBox.Show(ExceptionToolsStr.DumpStr(e, isTerminating, dumpType, fileName));
+            }
+        }
+    }
+}
