@@ -1,6 +1,4 @@
 using System.Diagnostics;
-using static MiscTools.TimeTools;
-using static MiscTools.StringTools;
 
 namespace GarreTro;
 
@@ -38,7 +36,7 @@ public class BaseLogData : ILogData
             bool isWrap = true;
             if (IncludeDuration)
             {
-                dur = EventTimer.GetDurationPadded(Duration, true);
+                dur = EventTimer.GetDurationPadded(Duration, true, true);
                 if (isWrap && !String.IsNullOrWhiteSpace(dur))
                     dur = $"({dur})";
             }

@@ -11,6 +11,12 @@ namespace GarreTro
             File,
             MsgBox,
             Both,
+
+            // The names that ExceptionTools and ApplicationEx use: the report goes to the file,
+            // and the MsgBox ones show it in a message box as well.
+            Exception = File,
+            MsgBoxException = Both,
+            MsgBoxExitProgram = Both,
         }
 
         /// <summary>

@@ -1,0 +1,6 @@
+namespace GarreTro;
+
+public enum LoggerId
+{
+    Main,
+}

@@ -1,0 +1,3 @@
+namespace GarreTro;
+
+public delegate void FSWatcherChange(object sender, FSEventArgs e);

@@ -1,0 +1,3 @@
+namespace GarreTro;
+
+public delegate void FSWatcherException(object sender, Exception ex);

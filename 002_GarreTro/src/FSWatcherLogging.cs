@@ -1,0 +1,3 @@
+namespace GarreTro;
+
+public delegate void FSWatcherLogging(object sender, string msg);

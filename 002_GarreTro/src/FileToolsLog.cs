@@ -1,0 +1,3 @@
+namespace GarreTro;
+
+public delegate void FileToolsLog(FileToolsMsgType type, string msg);

@@ -1,0 +1,7 @@
+namespace GarreTro;
+
+public enum FileToolsMsgType
+{
+    Normal,
+    Error,
+}
