@@ -236,8 +236,7 @@ namespace GarreTro {
 
         #region IDisposable
         /// <summary>
-        /// Message-box dumps only happen for those dump types; DumpType.Exception shows nothing
-        /// here.
+        /// DumpType.Exception appends the report to ExceptionPath and shows no message box.
         /// </summary>
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e) {
             Dump(e, DumpType.Exception, ExceptionPath);

@@ -9,9 +9,11 @@ namespace GarreTro {
         }
 
         public static void Dump(Exception e, bool isTerminating, ExceptionToolsStr.DumpType dumpType, string fileName) {
-            // Only the message-box dump types have any effect; other types do nothing.
+            // DumpStr appends the report to the file for File, Both and their aliases; the message-box
+            // types show it as well.
+            string msg = ExceptionToolsStr.DumpStr(e, isTerminating, dumpType, fileName);
             if (dumpType == ExceptionToolsStr.DumpType.MsgBoxException || dumpType == ExceptionToolsStr.DumpType.MsgBoxExitProgram) {
-                MessageBox.Show(ExceptionToolsStr.DumpStr(e, isTerminating, dumpType, fileName));
+                MessageBox.Show(msg);
             }
         }
     }
