@@ -12,9 +12,6 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using GarreTro;
-using GarreTro.Resources.Properties;
-using GarreTroViewTools;
-using Motion.Desktop.Common.BusyIndicator;
 using ProductIfaceDlg.Properties;
 
 namespace ProductIfaceDlg
