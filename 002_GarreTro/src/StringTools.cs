@@ -478,7 +478,7 @@ namespace GarreTro
         public static ulong HexToULong(this string hexStr)
         {
             if (!string.IsNullOrWhiteSpace(hexStr) &&
-                hexStr.Trim().RegexMatch(m_hexPattern, out var resultStr))
+                hexStr.Trim().RegexCapture(m_hexPattern, out var resultStr))
             {
                 // Returns 0 both for a non-match and for "0". Digits beyond 64 bits throw
                 // OverflowException.
@@ -490,7 +490,7 @@ namespace GarreTro
         public static uint HexToUInt(this string hexStr)
         {
             if (!string.IsNullOrWhiteSpace(hexStr) &&
-                hexStr.Trim().RegexMatch(m_hexPattern, out var resultStr))
+                hexStr.Trim().RegexCapture(m_hexPattern, out var resultStr))
             {
                 return Convert.ToUInt32(resultStr, 16);
             }
@@ -500,7 +500,7 @@ namespace GarreTro
         public static long HexToLong(this string hexStr)
         {
             if (!string.IsNullOrWhiteSpace(hexStr) &&
-                hexStr.Trim().RegexMatch(m_hexPattern, out var resultStr))
+                hexStr.Trim().RegexCapture(m_hexPattern, out var resultStr))
             {
                 return Convert.ToInt64(resultStr, 16);
             }
@@ -510,7 +510,7 @@ namespace GarreTro
         public static int HexToInt(this string hexStr)
         {
             if (!string.IsNullOrWhiteSpace(hexStr) &&
-                hexStr.Trim().RegexMatch(m_hexPattern, out var resultStr))
+                hexStr.Trim().RegexCapture(m_hexPattern, out var resultStr))
             {
                 // Convert.ToInt32 with base 16 reads the digits as two's complement, so "FFFFFFFF"
                 // gives -1.

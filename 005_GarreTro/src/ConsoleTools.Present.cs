@@ -1,21 +1,15 @@
 using System;
-using System.IO;
+using System.Runtime.InteropServices;
 
 namespace GarreTro {
     public static partial class ConsoleTools {
         /// <summary>
-        /// True when the process has a console window, such as a console app run from a terminal or
-        /// a WPF app after CreateConsole; false when output goes to a pipe or nowhere.
+        /// True when the process has a console window, such as a console app run from a prompt or a
+        /// WPF app after CreateConsole. Only Windows has a console window whose sizes can be set.
         /// </summary>
-        public static bool IsConsolePresent {
-            get {
-                try {
-                    return Console.WindowHeight > 0;
-                }
-                catch (IOException) {
-                    return false;
-                }
-            }
-        }
+        public static bool IsConsolePresent => OperatingSystem.IsWindows() && GetConsoleWindow() != IntPtr.Zero;
+
+        [DllImport("kernel32.dll")]
+        private static extern IntPtr GetConsoleWindow();
     }
 }

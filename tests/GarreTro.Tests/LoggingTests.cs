@@ -1,0 +1,104 @@
+using GarreTro;
+
+namespace GarreTro.Tests;
+
+[Collection("Logger")]
+public class LoggingTests : IDisposable
+{
+    private readonly DirectoryInfo m_dir = Directory.CreateTempSubdirectory("garretro-log");
+
+    public void Dispose() => m_dir.Delete(true);
+
+    [Fact]
+    public void LoggerWritesFilteredFormattedLinesAndReplaysTheHistoryToALateLogger()
+    {
+        Logger.Factory = new BaseLogFactory();
+        string firstPath = Path.Combine(m_dir.FullName, "first.log");
+        string latePath = Path.Combine(m_dir.FullName, "sub", "late.log");
+        Logger.Factory.AddLogger(new FileLogger(firstPath, multithreaded: false, newLine: "\n"));
+
+        Logger.Log("started");
+        Logger.Log("hidden detail", LogLevel.Verbose);
+        Logger.Log("line one\nline two");
+        Logger.LogSuccess("finished");
+        Logger.Factory.AddLogger(new FileLogger(latePath, multithreaded: false, newLine: "\n"));
+        Logger.Flush();
+
+        string[] lines = File.ReadAllLines(firstPath);
+        Assert.Equal(4, lines.Length);
+        Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d started$", lines[0]);
+        Assert.EndsWith(" line one", lines[1]);
+        Assert.Equal(new string(' ', lines[1].IndexOf("line one")) + "line two", lines[2]);
+        Assert.EndsWith(" finished", lines[3]);
+        Assert.Equal(lines, File.ReadAllLines(latePath));
+        Assert.Equal(3, Logger.LogHistory!.Count);
+    }
+
+    [Fact]
+    public void CollectAllLoggersGetEveryLevelAndTheOthersOnlyThoseAtTheFilter()
+    {
+        var factory = new BaseLogFactory();
+        factory.Initialize(loggingLevel: LogOutputLevel.Warning, includeTimestamp: false);
+        var all = new HistoryLogger(10) { CollectAllMessages = true };
+        var filtered = new HistoryLogger(10);
+        factory.AddLogger(all);
+        factory.AddLogger(filtered);
+
+        factory.Log("debug", LogLevel.Debug);
+        factory.Log("informative");
+        factory.Log("warning", LogLevel.Warning);
+        factory.Log("error", LogLevel.Error);
+        factory.Log("success", LogLevel.Success);
+
+        Assert.Equal(["debug", "informative", "warning", "error", "success"], all.LogHistory!.Select(l => l.ToLogString()));
+        Assert.Equal(["warning", "error", "success"], filtered.LogHistory!.Select(l => l.ToLogString()));
+    }
+
+    [Fact]
+    public void HistoryKeepsOnlyTheNewestEntriesForALateLogger()
+    {
+        var factory = new BaseLogFactory(maxHistoryEntries: 2);
+        factory.Initialize(includeTimestamp: false);
+        factory.Log("a");
+        factory.Log("b");
+        factory.Log("c");
+
+        var late = new HistoryLogger(10);
+        factory.AddLogger(late);
+
+        Assert.Equal(["b", "c"], late.LogHistory!.Select(l => l.ToLogString()));
+    }
+
+    [Fact]
+    public void EntriesEscapeControlCharactersAndPlaceOriginDetails()
+    {
+        var factory = new BaseLogFactory();
+        var sink = new HistoryLogger(10);
+        factory.AddLogger(sink);
+
+        factory.Log("a\tb", skipTimes: true);
+        factory.Profile("x", skipTimes: true);
+        factory.Profile("one\ntwo");
+
+        var entries = sink.LogHistory!.Select(l => l.ToLogString()).ToList();
+        const string origin = @"\[LoggingTests\.cs -> EntriesEscapeControlCharactersAndPlaceOriginDetails\(\) -> Line \d+\]";
+        Assert.Equal("a[\\9]b", entries[0]);
+        Assert.Matches($"^x {origin}$", entries[1]);
+        // Later lines and the origin line up under the first line's text, after the time stamp.
+        string[] lines = entries[2].Split(Environment.NewLine);
+        Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d one$", lines[0]);
+        Assert.Equal(new string(' ', 20) + "two", lines[1]);
+        Assert.Matches($"^ {{20}}{origin}$", lines[2]);
+    }
+
+    [Fact]
+    public void DurationIsPaddedWithMillisecondsAndBlankUnderASecond()
+    {
+        ILogData Entry(TimeSpan duration) => new BaseLogData("x", LogLevel.Informative, DateTime.Now, duration,
+            includeTimeStamp: false, includeDuration: true, includeProcessId: false, spacesBeforeMessages: 1,
+            includeLogOriginDetails: false, origin: null, filePath: null, lineNumber: 0);
+
+        Assert.Equal("(  0:01:15.500) x", Entry(TimeSpan.FromSeconds(75.5)).ToLogString());
+        Assert.Equal(new string(' ', 12) + "x", Entry(TimeSpan.FromMilliseconds(400)).ToLogString());
+    }
+}
