@@ -15,8 +15,8 @@ namespace ProductIfaceDlg
         public static Skin Skin { get; set; }
 
         /// <summary>
-        /// The host thread's dispatcher, which runs the dialog's windows.
+        /// The host thread's dispatcher, which runs the dialog's windows; set by the dialog's start.
         /// </summary>
-        public static Dispatcher UiDispatcher { get; set; } = Dispatcher.CurrentDispatcher;
+        public static Dispatcher UiDispatcher { get; set; } = null!;
     }
 }
