@@ -16,7 +16,8 @@ if (!ParseArgs(args, switches.Values, Console.Error.WriteLine) || !switches[Swit
 }
 
 string logFile = switches[Switch.Log].Value!;
-Logger.Factory.AddLogger(new FileLogger(logFile, clear: true));
+// Written on this thread, so every line is in the file, in order, when the program ends.
+Logger.Factory.AddLogger(new FileLogger(logFile, clear: true, multithreaded: false));
 EnvPaths.Test();
 Logger.Flush();
 
