@@ -137,9 +137,10 @@ public class BaseLogData : ILogData
             }
 
             // With several lines, the origin details go on their own line, one column left of the
-            // text, since the leading space added below makes up the difference.
+            // text, since the leading space added below makes up the difference; with nothing
+            // before the text they start at column 0.
             if (IncludeLogOriginDetails)
-                sb.Append(Environment.NewLine + new string(' ', idx - 1));
+                sb.Append(Environment.NewLine + new string(' ', Math.Max(idx - 1, 0)));
         }
 
         if (IncludeLogOriginDetails)

@@ -15,7 +15,8 @@ public abstract class LogSerializer
         Multithreaded = multithreaded;
 
         if (Multithreaded)
-            m_handleLogsTask = (Task.Run(HandleLogs))
+            // Its own thread, since HandleLogs blocks for the logger's lifetime and Flush waits on it.
+            m_handleLogsTask = (Task.Factory.StartNew(HandleLogs, TaskCreationOptions.LongRunning))
                 .ContinueWith((s) => { m_cancelSource.Cancel(); DoFlush(); m_cancelSource.Cancel(); m_csIsDisposed = true; m_cancelSource.Dispose(); });
     }
     ~LogSerializer()
@@ -27,6 +28,7 @@ public abstract class LogSerializer
     {
         // A null entry becomes an empty entry instead of being dropped, so blank lines stay in the
         // output.
+        Interlocked.Increment(ref m_stored);
         m_logQueue.Add(logData ?? BaseLogData.EmptyLog()); //needs to keep blank lines
 
         if (!Multithreaded)
@@ -38,27 +40,14 @@ public abstract class LogSerializer
     }
     protected void HandleLogs()
     {
-        // A flush with nothing queued returns at once, which keeps Take from blocking.
-        if (m_flushing && m_logQueue.Count == 0) return;
-
         while (true)
         {
-            //do this after return/flushing handling
             if (TestCancel()) return;
 
             // Blocks until an entry arrives or cancellation is requested.
             var logData = m_logQueue.Take(m_cancelSource.Token);
             DoLog(logData);
-
-            //should empty out queue but not include new items
-            if (m_flushing)
-            {
-                if (m_logQueue.Count == 0)
-                    return;
-
-                // Short pause so entries still arriving can be included in the flush.
-                Thread.Sleep(10); //wait for new data
-            }
+            Interlocked.Increment(ref m_written);
 
             //non threaded needs to empty out queue 
             if (!Multithreaded && m_logQueue.Count == 0)
@@ -72,9 +61,11 @@ public abstract class LogSerializer
         if (!Multithreaded)
             return;
 
-        m_flushing = true;
-        HandleLogs();
-        m_flushing = false;
+        // Only the background task writes, so order holds; this waits until it has written every
+        // entry stored before the flush, or until it has stopped.
+        var target = Interlocked.Read(ref m_stored);
+        while (Interlocked.Read(ref m_written) < target && !TestCancel())
+            Thread.Sleep(1);
     }
 
 
@@ -86,7 +77,8 @@ public abstract class LogSerializer
     
     private CancellationTokenSource m_cancelSource = new();
     private bool m_csIsDisposed = false;
-    private bool m_flushing = false;
+    private long m_stored = 0;
+    private long m_written = 0;
     private Task? m_handleLogsTask;
 
     protected bool Multithreaded { get; }

@@ -12,10 +12,11 @@ namespace GarreTro
             MsgBox,
             Both,
 
-            // The names that ExceptionTools and ApplicationEx use: the report goes to the file,
-            // and the MsgBox ones show it in a message box as well.
+            // The names that ExceptionTools and ApplicationEx use: Exception only appends the
+            // report to the file, MsgBoxException only shows it in a message box, and
+            // MsgBoxExitProgram does both.
             Exception = File,
-            MsgBoxException = Both,
+            MsgBoxException = MsgBox,
             MsgBoxExitProgram = Both,
         }
 

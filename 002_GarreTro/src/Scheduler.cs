@@ -133,8 +133,10 @@ namespace GarreTro
 
             CalcDurationUntil(now);
 
-            bool onSchedule = (now >= NextMatchAfter(m_lastFired));
-            bool onReset = (now >= NextMatchAfter(m_lastReset));
+            // A MinValue next time means there is none, so it is not due.
+            DateTime nextOnSchedule = NextMatchAfter(m_lastFired), nextOnReset = NextMatchAfter(m_lastReset);
+            bool onSchedule = (nextOnSchedule != DateTime.MinValue && now >= nextOnSchedule);
+            bool onReset = (nextOnReset != DateTime.MinValue && now >= nextOnReset);
 
             // Both conditions must hold. A recent reset holds back the next firing even when the
             // last-fired time alone would allow it.

@@ -27,10 +27,6 @@ namespace GarreTro
         public void CompleteWith(Action completeAction,
             ThreadPriority priority = ThreadPriority.Normal)
         {
-            // This overwrites the caller's argument, so every wrapped action runs at AboveNormal
-            // whatever priority was passed.
-            priority = ThreadPriority.AboveNormal;
-
             EventTimer duration = new EventTimer();
             Action continueWithAction = new Action(() =>
             {

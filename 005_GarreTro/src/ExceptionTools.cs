@@ -9,8 +9,8 @@ namespace GarreTro {
         }
 
         public static void Dump(Exception e, bool isTerminating, ExceptionToolsStr.DumpType dumpType, string fileName) {
-            // DumpStr appends the report to the file for File, Both and their aliases; the message-box
-            // types show it as well.
+            // DumpStr appends the report to the file for File and Both; MsgBox and Both show it in a
+            // message box.
             string msg = ExceptionToolsStr.DumpStr(e, isTerminating, dumpType, fileName);
             if (dumpType == ExceptionToolsStr.DumpType.MsgBoxException || dumpType == ExceptionToolsStr.DumpType.MsgBoxExitProgram) {
                 MessageBox.Show(msg);

@@ -16,8 +16,7 @@ if (!ParseArgs(args, switches.Values, Console.Error.WriteLine) || !switches[Swit
 }
 
 string logFile = switches[Switch.Log].Value!;
-// Written on this thread, so every line is in the file, in order, when the program ends.
-Logger.Factory.AddLogger(new FileLogger(logFile, clear: true, multithreaded: false));
+Logger.Factory.AddLogger(new FileLogger(logFile, clear: true));
 EnvPaths.Test();
 Logger.Flush();
 

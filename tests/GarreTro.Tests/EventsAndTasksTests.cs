@@ -46,12 +46,16 @@ public class EventsAndTasksTests
         int count = 0;
         for (int i = 0; i < 8; i++)
             parallel.Add(() => Interlocked.Increment(ref count));
-        var done = new TaskCompletionSource<int>();
+        ThreadPriority actionPriority = ThreadPriority.Normal;
+        parallel.Add(() => actionPriority = Thread.CurrentThread.Priority);
+        var done = new TaskCompletionSource<(int, ThreadPriority)>();
 
-        parallel.CompleteWith(() => done.SetResult(Volatile.Read(ref count)));
+        parallel.CompleteWith(() => done.SetResult((Volatile.Read(ref count), Thread.CurrentThread.Priority)), ThreadPriority.BelowNormal);
 
         Assert.True(done.Task.Wait(TimeSpan.FromSeconds(10)));
-        Assert.Equal(8, done.Task.Result);
+        // The actions and the completion run at the priority passed.
+        Assert.Equal((8, ThreadPriority.BelowNormal), done.Task.Result);
+        Assert.Equal(ThreadPriority.BelowNormal, actionPriority);
         Assert.Matches(@"^\d+:\d\d:\d\d\.\d{3}$", parallel.Duration);
 
         var sequential = new TaskRunner(multiThreaded: false);

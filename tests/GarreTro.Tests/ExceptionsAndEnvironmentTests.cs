@@ -26,12 +26,12 @@ public class ExceptionsAndEnvironmentTests
 
         string report = DumpStr(e, true, DumpType.File, path);
         DumpStr(new UnhandledExceptionEventArgs(e, false), DumpType.Exception, path);
-        DumpStr(e, false, DumpType.MsgBox, path);
+        DumpStr(e, false, DumpType.MsgBoxException, path);
 
         string text = File.ReadAllText(path);
         Assert.StartsWith($"Terminating: True{Environment.NewLine}outer{Environment.NewLine}", report);
         Assert.Contains($"----------------------{Environment.NewLine}inner{Environment.NewLine}", report);
-        // Two reports, each after two separator lines, a time stamp and a dash line; MsgBox writes none.
+        // Two reports, each after two separator lines, a time stamp and a dash line; MsgBoxException only shows a box.
         Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(text, @"=+\n=+\n.+\n-+\nTerminating: ").Count);
         Assert.StartsWith(new string('=', 142), text);
         Assert.Contains(report, text);

@@ -15,13 +15,13 @@ public class LoggingTests : IDisposable
         Logger.Factory = new BaseLogFactory();
         string firstPath = Path.Combine(m_dir.FullName, "first.log");
         string latePath = Path.Combine(m_dir.FullName, "sub", "late.log");
-        Logger.Factory.AddLogger(new FileLogger(firstPath, multithreaded: false, newLine: "\n"));
+        Logger.Factory.AddLogger(new FileLogger(firstPath, newLine: "\n"));
 
         Logger.Log("started");
         Logger.Log("hidden detail", LogLevel.Verbose);
         Logger.Log("line one\nline two");
         Logger.LogSuccess("finished");
-        Logger.Factory.AddLogger(new FileLogger(latePath, multithreaded: false, newLine: "\n"));
+        Logger.Factory.AddLogger(new FileLogger(latePath, newLine: "\n"));
         Logger.Flush();
 
         string[] lines = File.ReadAllLines(firstPath);
@@ -32,6 +32,24 @@ public class LoggingTests : IDisposable
         Assert.EndsWith(" finished", lines[3]);
         Assert.Equal(lines, File.ReadAllLines(latePath));
         Assert.Equal(3, Logger.LogHistory!.Count);
+    }
+
+    [Fact]
+    public void DefaultFileLoggerWritesEveryLineInOrderAcrossFlushes()
+    {
+        var factory = new BaseLogFactory();
+        factory.Initialize(includeTimestamp: false);
+        Logger.Factory = factory;
+        string path = Path.Combine(m_dir.FullName, "batches.log");
+        Logger.Factory.AddLogger(new FileLogger(path, newLine: "\n"));
+
+        for (int batch = 0; batch < 5; batch++)
+        {
+            for (int line = 0; line < 40; line++)
+                Logger.Log($"line {batch * 40 + line}");
+            Logger.Flush();
+            Assert.Equal(Enumerable.Range(0, (batch + 1) * 40).Select(n => $"line {n}"), File.ReadAllLines(path));
+        }
     }
 
     [Fact]
@@ -79,6 +97,7 @@ public class LoggingTests : IDisposable
         factory.Log("a\tb", skipTimes: true);
         factory.Profile("x", skipTimes: true);
         factory.Profile("one\ntwo");
+        factory.Profile("first\nsecond", skipTimes: true);
 
         var entries = sink.LogHistory!.Select(l => l.ToLogString()).ToList();
         const string origin = @"\[LoggingTests\.cs -> EntriesEscapeControlCharactersAndPlaceOriginDetails\(\) -> Line \d+\]";
@@ -89,6 +108,8 @@ public class LoggingTests : IDisposable
         Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d one$", lines[0]);
         Assert.Equal(new string(' ', 20) + "two", lines[1]);
         Assert.Matches($"^ {{20}}{origin}$", lines[2]);
+        // With nothing before the text, the origin line starts at column 0.
+        Assert.Matches($"^first\r?\nsecond\r?\n {origin}$", entries[3]);
     }
 
     [Fact]

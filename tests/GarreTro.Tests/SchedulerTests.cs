@@ -69,6 +69,8 @@ public class SchedulerTests
         Assert.Equal(start.AddMinutes(45), ((Schedule)schedule).NextTrigger);
         schedule.Fire(start.AddMinutes(60), true, false);
         Assert.Equal(DateTime.MinValue, ((Schedule)schedule).NextTrigger);
+        // After the window there is no next time, so it is not due.
+        Assert.False(schedule.Match(start.AddMinutes(75)));
     }
 
     [Fact]
