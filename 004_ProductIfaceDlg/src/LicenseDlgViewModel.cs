@@ -451,7 +451,7 @@ namespace ProductIfaceDlg
 
 					// A host typed by the user rescans without reacquire; the radio-button paths
 					// above start their own reacquiring scan.
-					if (m_initializingCLMIsLocal == false && App.HasProductLevels)
+					if (m_initializingCLMIsLocal == false && !m_changingCLMLocalState && App.HasProductLevels)
 						ScanAndRefreshLicenses();
 
 					UpdateLicenseFields();
@@ -493,6 +493,7 @@ namespace ProductIfaceDlg
 			RaisePropertyChangedEvent(nameof(LicensesUSB));
 			RaisePropertyChangedEvent(nameof(USBIsLocal));
 			RaisePropertyChangedEvent(nameof(USBIsNetwork));
+			RaisePropertyChangedEvent(nameof(EnableScanServers));
 			RaisePropertyChangedEvent(nameof(CLMIsLocal));
 			RaisePropertyChangedEvent(nameof(CLMIsNetwork));
 			RaisePropertyChangedEvent(nameof(CLMHost));
@@ -515,6 +516,7 @@ namespace ProductIfaceDlg
 			RaisePropertyChangedEvent(nameof(HasDeactivatableLicense));
 			RaisePropertyChangedEvent(nameof(SOLOLicenseCustomer));
 			RaisePropertyChangedEvent(nameof(SOLOLicenseId));
+			RaisePropertyChangedEvent(nameof(SOLOLicenseDetails));
 			RaisePropertyChangedEvent(nameof(HasSOLOPassword));
 			RaisePropertyChangedEvent(nameof(HasPeriod));
 			RaisePropertyChangedEvent(nameof(DaysRemaining));

@@ -12,7 +12,7 @@ namespace ProductIfaceDlg.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    public class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -89,7 +89,7 @@ namespace ProductIfaceDlg.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Cancel.
         /// </summary>
-        internal static string Cancel_button {
+        public static string Cancel_button {
             get {
                 return ResourceManager.GetString("Cancel button", resourceCulture);
             }
@@ -621,7 +621,7 @@ namespace ProductIfaceDlg.Properties {
         ///   Looks up a localized string similar to Please review 2021 MX migration plan.
         ///.
         /// </summary>
-        internal static string USB_Deprecated_Msg_LinkText {
+        public static string USB_Deprecated_Msg_LinkText {
             get {
                 return ResourceManager.GetString("USB Deprecated Msg LinkText", resourceCulture);
             }
@@ -694,7 +694,7 @@ namespace ProductIfaceDlg.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Warning.
         /// </summary>
-        internal static string Warning_Title {
+        public static string Warning_Title {
             get {
                 return ResourceManager.GetString("Warning Title", resourceCulture);
             }
@@ -703,7 +703,7 @@ namespace ProductIfaceDlg.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Return floating license?.
         /// </summary>
-        internal static string SOLO_Checkout_Confirmation_Msg {
+        public static string SOLO_Checkout_Confirmation_Msg {
             get {
                 return ResourceManager.GetString("SOLO Checkout Confirmation Msg", resourceCulture);
             }
