@@ -104,15 +104,19 @@ public class BaseLogFactory : ILogFactory
     public void Log(string message, LogLevel level = LogLevel.Informative, bool isProfile=false, bool skipTimes=false, LoggerId loggerId = LoggerId.Main, [CallerMemberName] string origin = "", [CallerFilePath] string filePath = "", [CallerLineNumber] int lineNumber = 0)
     {
         //move to last time
-        var logData = new BaseLogData(message, level, LastTimeStamp, 
-            includeTimeStamp: IncludeTimestamp && !skipTimes, 
-            includeDuration: IncludeDuration && !skipTimes,
-            includeProcessId: IncludeProcessId,
-            spacesBeforeMessages: SpacesBeforeMessages,
-            includeLogOriginDetails: isProfile || IncludeLogOriginDetails, 
-            origin, filePath, lineNumber);
-        // Must follow building the entry, which computes its duration from the previous value.
-        LastTimeStamp = logData.TimeStamp;
+        BaseLogData logData;
+        lock (m_loggersLock)
+        {
+            logData = new BaseLogData(message, level, LastTimeStamp, 
+                includeTimeStamp: IncludeTimestamp && !skipTimes, 
+                includeDuration: IncludeDuration && !skipTimes,
+                includeProcessId: IncludeProcessId,
+                spacesBeforeMessages: SpacesBeforeMessages,
+                includeLogOriginDetails: isProfile || IncludeLogOriginDetails, 
+                origin, filePath, lineNumber);
+            // Must follow building the entry, which computes its duration from the previous value.
+            LastTimeStamp = logData.TimeStamp;
+        }
 
         lock (m_loggersLock)
             m_loggers.ForEach((logger) => 

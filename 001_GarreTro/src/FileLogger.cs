@@ -42,6 +42,7 @@ public class FileLogger : LogSerializer, ILogger
     public override  void DoLog(ILogData logData)
     {
         WriteTextToFile(logData?.ToString() + m_newLine, append: true);
+        LimitFile();
     }
     public List<ILogData>? LogHistory => Logger.LogHistory;
 
@@ -88,7 +89,7 @@ public class FileLogger : LogSerializer, ILogger
         {
             if (!IO.File.Exists(FilePath))
                 Clear();
-            else if (!(isStartup || !m_limitOnlyOnStart) || m_limitLineCount > 0)
+            else if ((isStartup || !m_limitOnlyOnStart) && m_limitLineCount > 0)
             {
                 var data = IO.File.ReadAllLines(FilePath).ToList();
                 if (data.Count > m_limitLineCount)

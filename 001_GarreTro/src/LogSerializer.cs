@@ -16,8 +16,9 @@ public abstract class LogSerializer
 
         if (Multithreaded)
             // Its own thread, since HandleLogs blocks for the logger's lifetime and Flush waits on it.
+            // Once it has ended, the entries still queued are written here.
             m_handleLogsTask = (Task.Factory.StartNew(HandleLogs, TaskCreationOptions.LongRunning))
-                .ContinueWith((s) => { m_cancelSource.Cancel(); DoFlush(); m_cancelSource.Cancel(); m_csIsDisposed = true; m_cancelSource.Dispose(); });
+                .ContinueWith((s) => { m_cancelSource.Cancel(); while (m_logQueue.TryTake(out var rest)) DoLog(rest); m_cancelSource.Cancel(); m_csIsDisposed = true; m_cancelSource.Dispose(); });
     }
     ~LogSerializer()
     {

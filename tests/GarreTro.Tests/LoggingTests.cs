@@ -53,6 +53,43 @@ public class LoggingTests : IDisposable
     }
 
     [Fact]
+    public void FileLoggerKeepsItsLineLimitWhileLoggingAndWritesWhatIsQueuedWhenItsTaskEnds()
+    {
+        string path = Path.Combine(m_dir.FullName, "limited.log");
+        var limited = new FileLogger(path, newLine: "\n", limitLineCount: 3);
+        for (int line = 0; line < 5; line++)
+            limited.Log(Line($"line {line}"));
+        limited.Flush();
+        Assert.Equal(["line 2", "line 3", "line 4"], File.ReadAllLines(path));
+
+        // An entry that fails to format ends the background task; the entries queued behind it
+        // are still written.
+        string endedPath = Path.Combine(m_dir.FullName, "ended.log");
+        var ended = new FileLogger(endedPath, newLine: "\n");
+        ended.Log(new FailingLogData());
+        ended.Log(Line("after"));
+        var waited = System.Diagnostics.Stopwatch.StartNew();
+        while (!File.ReadAllText(endedPath).Contains("after") && waited.Elapsed < TimeSpan.FromSeconds(10))
+            Thread.Sleep(20);
+        Assert.Equal(["after"], File.ReadAllLines(endedPath));
+    }
+
+    private static ILogData Line(string text) => new BaseLogData(text, LogLevel.Informative, DateTime.Now, TimeSpan.Zero,
+        includeTimeStamp: false, includeDuration: false, includeProcessId: false, spacesBeforeMessages: 1,
+        includeLogOriginDetails: false, origin: null, filePath: null, lineNumber: 0);
+
+    private sealed class FailingLogData : ILogData
+    {
+        public LogLevel Level => LogLevel.Informative;
+        public string ToLogString(string? insertBeforeMsg = null) => ToString();
+        public override string ToString()
+        {
+            Thread.Sleep(200);
+            throw new InvalidOperationException("cannot format");
+        }
+    }
+
+    [Fact]
     public void CollectAllLoggersGetEveryLevelAndTheOthersOnlyThoseAtTheFilter()
     {
         var factory = new BaseLogFactory();
