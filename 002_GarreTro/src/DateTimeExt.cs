@@ -42,11 +42,11 @@ public static class DateTimeExt
     }
 
     /// <summary>
-    /// Fields are not zero-padded, so 2012-09-05 08:03:07.004 becomes "2012-9-5 8:3:7.4".
+    /// Fields are zero-padded, so 2012-09-05 08:03:07.004 becomes "2012-09-05 08:03:07.004".
     /// </summary>
     public static string DateTimeSQLiteStr(this DateTime datetime)
     {
-        return $"{datetime.Year}-{datetime.Month}-{datetime.Day} {datetime.Hour}:{datetime.Minute}:{datetime.Second}.{datetime.Millisecond}";
+        return $"{datetime.Year:0000}-{datetime.Month:00}-{datetime.Day:00} {datetime.Hour:00}:{datetime.Minute:00}:{datetime.Second:00}.{datetime.Millisecond:000}";
     }
 
     public static bool DateIsInTheSameWeek(this DateTime date1, DateTime date2)

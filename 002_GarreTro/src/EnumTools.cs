@@ -93,9 +93,9 @@ namespace GarreTro
             // combination of members that is not itself declared is rejected.
             if( ! bIsFlags )
             {
-                // just check if value is one of the enum's values,
-                // then cast it to the enum type.
-                if( ! tEnum.IsEnumDefined( value ) )
+                // just check if value is one of the enum's values, compared by number so any
+                // integral input type works, then cast it to the enum type.
+                if( ! Enum.GetValues( tEnum ).Cast<object>().Any( v => Convert.ToDecimal( v ) == (decimal)value ) )
                 {
                     result = defaultValue;
                     return false;
@@ -131,7 +131,7 @@ namespace GarreTro
 
                 case "System.SByte":
                     if( ! ( CheckSideFlags( (sbyte)value,
-                                            v => v > 0,
+                                            v => v != 0,
                                             ( v1, v2 ) => (sbyte)( v1 & v2 ),
                                             ( v1, v2 ) => (sbyte)( v1 ^ v2 ),
                                             values ) ) )
@@ -155,7 +155,7 @@ namespace GarreTro
 
                 case "System.Int16":
                     if( ! ( CheckSideFlags( (short)value,
-                                            v => v > 0,
+                                            v => v != 0,
                                             ( v1, v2 ) => (short)( v1 & v2 ),
                                             ( v1, v2 ) => (short)( v1 ^ v2 ),
                                             values ) ) )
@@ -179,7 +179,7 @@ namespace GarreTro
 
                 case "System.Int32":
                     if( ! ( CheckSideFlags( (int)value,
-                                            v => v > 0,
+                                            v => v != 0,
                                             ( v1, v2 ) => (int)( v1 & v2 ),
                                             ( v1, v2 ) => (int)( v1 ^ v2 ),
                                             values ) ) )
@@ -203,7 +203,7 @@ namespace GarreTro
 
                 case "System.Int64":
                     if( ! ( CheckSideFlags( (long)value,
-                                            v => v > 0,
+                                            v => v != 0,
                                             ( v1, v2 ) => (long)( v1 & v2 ),
                                             ( v1, v2 ) => (long)( v1 ^ v2 ),
                                             values ) ) )
@@ -271,23 +271,22 @@ namespace GarreTro
             Func<T, T, T>    xor,
             Array values )
         {
-            // Each defined flag that shares any set bit with the remaining value is cleared from
-            // it by XOR. Whatever is left after all defined values have been visited is made of
-            // bits no defined value accounts for.
+            // Each defined flag that shares any set bit with the remaining value has its bits
+            // cleared from it. Whatever is left after all defined values have been visited is
+            // made of bits no defined value accounts for.
             foreach( T val in values )
             {
                 // A defined value of 0 never overlaps, so it is skipped. A value of 0 passes
-                // unchanged, because nothing is above zero.
+                // unchanged, because nothing is set.
                 if( aboveZero( and( myVal, val ) ) )
                 {
-                    myVal = xor( myVal, val );
+                    myVal = xor( myVal, and( myVal, val ) );
                 }
             }
 
-            // A positive remainder means undefined bits, so the value is rejected. For signed
-            // types a remainder that is negative, with its top bit set, is not above zero and
-            // passes this check. Example: with flags 1 and 2, a value of 7 leaves 4 and fails,
-            // while 3 leaves 0 and passes.
+            // A remainder with any bit set, negative ones included for signed types (whose test
+            // is non-zero), means undefined bits, so the value is rejected. Example: with flags 1
+            // and 2, a value of 7 leaves 4 and fails, while 3 leaves 0 and passes.
             if( aboveZero( myVal ) )
             {
                 return false;

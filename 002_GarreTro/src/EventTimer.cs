@@ -29,9 +29,8 @@ namespace GarreTro
         {
             string result;
 
-            // With blankZero, a duration under one second gives an 11-space blank. Without
-            // milliseconds the formatted text is 9 characters, so the two widths match only in
-            // that case.
+            // With blankZero, a duration under one second gives a blank as wide as the formatted
+            // text: 9 characters, or 13 with milliseconds.
             if (!blankZero || duration.TotalSeconds >= 1)
             {
                 // Hours include whole days, so 1 day 2 hours shows as "26". A negative duration
@@ -51,7 +50,7 @@ namespace GarreTro
                 }
             }
             else
-                result = "           ";
+                result = "".PadLeft(incMsecs ? 13 : 9);
 
             return result;
         }

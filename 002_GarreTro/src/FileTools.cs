@@ -69,6 +69,7 @@ namespace GarreTro
 				// File.Copy runs with overwrite equal to force, so a copy without force onto an
 				// existing file fails. The failure is logged rather than thrown.
 				File.Copy(FixLongPath(srcPath), FixLongPath(destPath), force);
+				s_copiedForMove?.Add(srcPath);
 
 				if (PreserveReadonly)
 					SetReadOnly(destPath, isSrcReadOnly);
@@ -132,8 +133,8 @@ namespace GarreTro
 		{
 			string pad = "".PadRight(padding);
 
-			PathTools.RemoveTrailingSlash(srcPath);
-			PathTools.RemoveTrailingSlash(destPath);
+			srcPath = PathTools.RemoveTrailingSlash(srcPath);
+			destPath = PathTools.RemoveTrailingSlash(destPath);
 
 			string suffix = null;
 
@@ -152,7 +153,8 @@ namespace GarreTro
 
 				suffix = srcPath.Substring(lastSlash + 1, srcPath.Length - lastSlash - 1);
 
-				srcPath = srcPath.Substring(0, lastSlash);
+				// A bare pattern with no folder matches in the current folder.
+				srcPath = (lastSlash < 0) ? Directory.GetCurrentDirectory() : srcPath.Substring(0, lastSlash);
 			}
 
 			bool srcIsFile = File.Exists(FixLongPath(srcPath));
@@ -178,14 +180,18 @@ namespace GarreTro
 			// src is a file, dest is a file (or at least doesn't exist)
 			else if (srcIsFile && !dstIsDir)
 			{
-                // In this branch CompletedCount is incremented without a newer-than check, because
-                // a file-to-file copy always copies.
+                // As in the other branches, onlyCopyIfSrcIsNewer skips a target that is not older.
                 if (!SkipIbPdb || !IsIbPdb(srcPath, SkipAllPdb))
                 {
 					TotalCount++;
-					CompletedCount++;
 
-					CopyFile(srcPath, destPath, force, 0);
+					if (!onlyCopyIfSrcIsNewer || !File.Exists(FixLongPath(destPath)) ||
+						File.GetLastWriteTime(FixLongPath(srcPath)) > File.GetLastWriteTime(FixLongPath(destPath)))
+					{
+						CompletedCount++;
+
+						CopyFile(srcPath, destPath, force, padding);
+					}
 				}
 			}
 
@@ -338,14 +344,21 @@ namespace GarreTro
 		}
 
 		/// <summary>
-		/// Copies first and then removes the source. A copy failure inside CopyFile is only logged,
-		/// so the source is still removed.
+		/// Copies first and then removes only the files that were copied, so files the copy leaves
+		/// out, in subfolders without Recurse or after a failed copy, stay at the source.
 		/// </summary>
 		public static void MoveItem(string srcPath, string destPath, bool force)
 		{
-			CopyItem(srcPath, destPath, force);
-			RemoveItem(srcPath, force);
+			List<string> copied = s_copiedForMove = new List<string>();
+			try { CopyItem(srcPath, destPath, force); }
+			finally { s_copiedForMove = null; }
+
+			copied.ForEach(file => RemoveItem(file, force));
+			if (Directory.Exists(FixLongPath(srcPath)))
+				DeleteDirIfEmpty(srcPath, force);
 		}
+
+		private static List<string> s_copiedForMove = null;
 
 		/// <summary>
 		/// The empty delegate means the event always has a handler, so LogMessage never invokes
@@ -378,7 +391,7 @@ namespace GarreTro
 
 		public static bool IsReadOnly(string path)
 		{
-			if (File.Exists(path))
+			if (File.Exists(FixLongPath(path)))
 			{
 				FileAttributes attrs = File.GetAttributes(FixLongPath(path));
 				bool state = ((attrs & FileAttributes.ReadOnly) == FileAttributes.ReadOnly);
@@ -395,7 +408,7 @@ namespace GarreTro
 		/// </summary>
 		private static bool DoSetReadOnly(string path, bool state)
 		{
-			if (File.Exists(path))
+			if (File.Exists(FixLongPath(path)))
 			{
 				FileAttributes attrs = File.GetAttributes(FixLongPath(path));
 				bool oldState = ((attrs & FileAttributes.ReadOnly) == FileAttributes.ReadOnly);
@@ -416,7 +429,7 @@ namespace GarreTro
 			// normalize the path as we need to strip off any wild cards at the
 			// end of the path, but preserve it to build a path that includes them
 
-			PathTools.RemoveTrailingSlash(path);
+			path = PathTools.RemoveTrailingSlash(path);
 
 			string suffix = null;
 
@@ -433,7 +446,7 @@ namespace GarreTro
 
 				suffix = path.Substring(index + 1, path.Length - index - 1);
 
-				path = path.Substring(0, index);
+				path = (index < 0) ? Directory.GetCurrentDirectory() : path.Substring(0, index);
 			}
 
 			// if the path is a file, just set it
@@ -502,7 +515,7 @@ namespace GarreTro
 			if (excludes == null)
 				excludes = new List<string>();
 
-			PathTools.RemoveTrailingSlash(path);
+			path = PathTools.RemoveTrailingSlash(path);
 
 			string pattern = null;
 
@@ -519,7 +532,7 @@ namespace GarreTro
 
 				pattern = path.Substring(index + 1, path.Length - index - 1);
 
-				path = path.Substring(0, index);
+				path = (index < 0) ? Directory.GetCurrentDirectory() : path.Substring(0, index);
 			}
 
 			// A file listed in excludes is not deleted here. Control then falls to the directory

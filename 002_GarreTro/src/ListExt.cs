@@ -59,7 +59,8 @@ namespace GarreTro
 
 		/// <summary>
 		/// Reorders in place by moving items, so observers receive move-style changes instead of a
-		/// reset. Duplicates rely on IndexOf finding the first equal slot.
+		/// reset. An item moves to the last slot for its value, so equal items ahead of a smaller
+		/// one still move on.
 		/// </summary>
 		public static void Sort<T>(this ObservableCollection<T> observable) where T : IComparable<T>, IEquatable<T>
 		{
@@ -73,7 +74,7 @@ namespace GarreTro
 				{
 					T t = observable[ptr];
 					observable.RemoveAt(ptr);
-					observable.Insert(sorted.IndexOf(t), t);
+					observable.Insert(sorted.LastIndexOf(t), t);
 				}
 				else
 				{

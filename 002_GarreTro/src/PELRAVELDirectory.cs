@@ -30,7 +30,7 @@ namespace GarreTro
 			// If anything remains, it throws.
 			Directory.Delete(targetDir, false);
 
-			return Directory.Exists(targetDir);
+			return !Directory.Exists(targetDir);
 		}
 	}
 }

@@ -53,8 +53,8 @@ namespace GarreTro
                 char c = baseName[idx];
                 bool validChar = Char.IsLetterOrDigit(c) || c == '_';
 
-                // leading digits are not allowed
-                if (cleanName == null && Char.IsDigit(c)) validChar = false;
+                // leading digits are not allowed; a digit inside the first clean run is kept
+                if (cleanName == null && idx == rangeStartIdx && Char.IsDigit(c)) validChar = false;
 
                 if (!validChar)
                 {

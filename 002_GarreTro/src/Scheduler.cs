@@ -288,7 +288,8 @@ namespace GarreTro
         {
             DateTime result = base.NextMatchAfter(date);
 
-            if (result != DateTime.MinValue)
+            // Repeats stay within the day of the last firing, from StartTime's time of day on.
+            if (result != DateTime.MinValue && result.Date == date.Date && result.TimeOfDay >= this.StartTime.TimeOfDay)
                 return result;
 
             // The time of day comes from StartTime, and the date from the last firing plus
@@ -325,9 +326,8 @@ namespace GarreTro
 
             DateTime date2 = date.AddMonths(this.MonthsInterval);
 
-            // This throws ArgumentOutOfRangeException when DayOfTheMonth does not exist in the
-            // target month, for example 31 in a 30-day month.
-            return new DateTime(date2.Year, date2.Month, this.DayOfTheMonth).Date + this.StartTime.TimeOfDay;
+            // A day the target month lacks falls on its last day, for example 31 on the 30th.
+            return new DateTime(date2.Year, date2.Month, Math.Min(this.DayOfTheMonth, DateTime.DaysInMonth(date2.Year, date2.Month))).Date + this.StartTime.TimeOfDay;
         }
 
     }
@@ -429,9 +429,9 @@ namespace GarreTro
 
             DateTime date2 = date.AddYears(this.YearsInterval);
 
-            // This throws for an invalid month or day, such as February 29 in a non-leap target
-            // year.
-            date2 = new DateTime(date2.Year, this.MonthOfTheYear, this.DayOfTheMonth);
+            // A day the target month lacks falls on its last day, such as February 29 on the 28th
+            // in a non-leap target year. An invalid month still throws.
+            date2 = new DateTime(date2.Year, this.MonthOfTheYear, Math.Min(this.DayOfTheMonth, DateTime.DaysInMonth(date2.Year, this.MonthOfTheYear)));
 
             return date2.Date + this.StartTime.TimeOfDay;
         }
@@ -499,8 +499,8 @@ namespace GarreTro
                 return null;
 
             ScheduleByWeekdays schedule = new ScheduleByWeekdays(this, name, eventObj,
-                startTime, DateTime.MinValue, repeatCount, repeatInterval, true, true, 
-                false, TimeSpan.Zero, 0, daysOfWeek);
+                startTime, DateTime.MinValue, repeatCount, repeatInterval, true, false, 
+                true, TimeSpan.Zero, 0, daysOfWeek);
 
             Schedules.Add(schedule);
 
@@ -524,9 +524,8 @@ namespace GarreTro
         public Schedule AddByDays(string name, ScheduleEventObj eventObj,
             DateTime startTime, TimeSpan repeatInterval)
         {
-            // This fires every day and repeats within the day. The repeat window is bounded only
-            // by the repeat interval arithmetic, since both the end time and the repeat count are
-            // switched off.
+            // This fires every day and repeats within the day. With the end time and the repeat
+            // count switched off, ScheduleByDays ends the repeats at the end of each day.
             ScheduleByDays schedule = new ScheduleByDays(this, name, eventObj,
                 startTime, DateTime.MinValue, -1, repeatInterval, true, false, false,
                 TimeSpan.Zero, 0, 1);

@@ -349,7 +349,7 @@ namespace GarreTro
                     bool uint2 = (ch2 >= '0' && ch2 <= '9');
                     if (uint1 && uint2)
                     {
-                        int number1 = 0;
+                        long number1 = 0;
                         for (; pos1 < str1.Length; pos1++)
                         {
                             char ch = str1[pos1];
@@ -363,7 +363,7 @@ namespace GarreTro
                                 break;
                             }
                         }
-                        int number2 = 0;
+                        long number2 = 0;
                         for (; pos2 < str2.Length; pos2++)
                         {
                             char ch = str2[pos2];
@@ -376,8 +376,8 @@ namespace GarreTro
                             }
                         }
                         // Leading zeros do not count, so "a01" and "a1" compare equal up to this
-                        // point.
-                        result = number1 - number2;
+                        // point. The runs are held as long, so 14-digit time stamps compare right.
+                        result = number1.CompareTo(number2);
                     }
                     else
                     {

@@ -43,9 +43,9 @@ namespace GarreTro
                 // The thread name is set and not restored. A pool thread's Name can be assigned
                 // only once, so reusing that thread throws InvalidOperationException here.
                 Thread.CurrentThread.Name = "TaskRunner " + title;
-                action?.Invoke();
-                // The priority is not restored if the action throws.
-                Thread.CurrentThread.Priority = prevPriority;
+                try { action?.Invoke(); }
+                // The priority is restored even if the action throws.
+                finally { Thread.CurrentThread.Priority = prevPriority; }
             });
             List<Task> tasks = new List<Task>();
 
@@ -57,9 +57,10 @@ namespace GarreTro
                     action?.Invoke();
             }
             // In parallel mode this returns at once, before the actions finish. Duration and
-            // completeAction run later on a pool thread, and they run even if tasks faulted.
+            // completeAction run later on a pool thread, and only if no action failed, as in
+            // sequential mode.
             if (m_multiThreaded)
-                Task.WhenAll(tasks.ToArray()).ContinueWith(antecedant => threadWrapperAction(continueWithAction, "Continue"));
+                Task.WhenAll(tasks.ToArray()).ContinueWith(antecedant => threadWrapperAction(continueWithAction, "Continue"), TaskContinuationOptions.OnlyOnRanToCompletion);
             else
             { 
                 continueWithAction?.Invoke();

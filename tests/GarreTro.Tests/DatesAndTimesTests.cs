@@ -68,7 +68,7 @@ public class DatesAndTimesTests
         Assert.Equal("2012-09-05 0:05", midnight.ToString(DateFmt.YMDhm, true));
         Assert.Equal("1:00 PM", new DateTime(2012, 9, 5, 13, 0, 0).ToString(DateFmt.hm, false));
         Assert.Equal("2012-09-05", midnight.ToString(DateFmt.YMD, false));
-        Assert.Equal("2012-9-5 0:5:7.4", midnight.DateTimeSQLiteStr());
+        Assert.Equal("2012-09-05 00:05:07.004", midnight.DateTimeSQLiteStr());
     }
 
     [Fact]
@@ -76,7 +76,7 @@ public class DatesAndTimesTests
     {
         Assert.Equal("  1:02:03.045", EventTimer.GetDurationPadded(new TimeSpan(0, 1, 2, 3, 45), false, true));
         Assert.Equal(" 26:00:00", EventTimer.GetDurationPadded(TimeSpan.FromHours(26), true, false));
-        Assert.Equal(new string(' ', 11), EventTimer.GetDurationPadded(TimeSpan.FromMilliseconds(999), true, true));
+        Assert.Equal(new string(' ', 13), EventTimer.GetDurationPadded(TimeSpan.FromMilliseconds(999), true, true));
         Assert.Equal("0:00:00", EventTimer.GetDurationTrim(TimeSpan.Zero, false, false));
 
         var timer = new EventTimer();

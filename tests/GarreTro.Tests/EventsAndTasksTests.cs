@@ -66,6 +66,13 @@ public class EventsAndTasksTests
 
         Assert.Equal(["first", "second", "done"], order);
         Assert.NotEmpty(sequential.Duration);
+
+        // A failed action keeps the completion from running, in parallel mode as in sequential.
+        var failing = new TaskRunner();
+        failing.Add(() => throw new InvalidOperationException("failed"));
+        var completed = new TaskCompletionSource();
+        failing.CompleteWith(() => completed.SetResult());
+        Assert.False(completed.Task.Wait(TimeSpan.FromSeconds(1)));
     }
 
     [Fact]
@@ -120,9 +127,9 @@ public class EventsAndTasksTests
         sorted.AddSorted(10);
         Assert.Equal([0, 1, 5, 7, 9, 10], sorted);
 
-        var observable = new ObservableCollection<string> { "c", "a", "b" };
-        observable.Sort();
-        Assert.Equal(["a", "b", "c"], observable);
+        var observable = new ObservableCollection<string> { "c", "c", "a", "b" };
+        Assert.True(Task.Run(() => observable.Sort()).Wait(TimeSpan.FromSeconds(10)));
+        Assert.Equal(["a", "b", "c", "c"], observable);
 
         var paths = new List<string> { @"a\b\Logo128.png", @"a\Logo.png", "Logo2.png", null!, "" };
         paths.RemoveNullAndEmpties();

@@ -157,6 +157,6 @@ public class LoggingTests : IDisposable
             includeLogOriginDetails: false, origin: null, filePath: null, lineNumber: 0);
 
         Assert.Equal("(  0:01:15.500) x", Entry(TimeSpan.FromSeconds(75.5)).ToLogString());
-        Assert.Equal(new string(' ', 12) + "x", Entry(TimeSpan.FromMilliseconds(400)).ToLogString());
+        Assert.Equal(new string(' ', 14) + "x", Entry(TimeSpan.FromMilliseconds(400)).ToLogString());
     }
 }

@@ -46,6 +46,17 @@ public class PathsAndFilesTests : IDisposable
         FileTools.MoveItem(src + "\\*.log", dst, false);
         Assert.Equal(["a.txt", "b.txt", "c.log"], Names(dst));
         Assert.Equal(["a.txt", "b.txt", "sub"], Names(src));
+
+        // Without Recurse the subfolder is not copied, so moving the folder keeps it at the source.
+        string moved = Directory.CreateDirectory(Path.Combine(m_dir, "moved")).FullName;
+        FileTools.MoveItem(src + "\\", moved, false);
+        Assert.Equal(["a.txt", "b.txt"], Names(moved));
+        Assert.Equal(["sub"], Names(src));
+        Assert.Equal(["d.txt"], Names(Path.Combine(src, "sub")));
+
+        // A bare pattern with no folder looks in the current folder.
+        FileTools.CopyItem("garretro-none-*.x", dst);
+        FileTools.RemoveItem("garretro-none-*.x", false);
     }
 
     [Fact]
@@ -63,6 +74,9 @@ public class PathsAndFilesTests : IDisposable
         Assert.Equal("new a", File.ReadAllText(Path.Combine(dst, "a.txt")));
         Assert.Equal("old b", File.ReadAllText(Path.Combine(dst, "b.txt")));
         Assert.Equal((2, 1), (FileTools.TotalCount, FileTools.CompletedCount));
+
+        FileTools.CopyItemNew(Path.Combine(src, "b.txt"), Path.Combine(dst, "b.txt"), force: true);
+        Assert.Equal("old b", File.ReadAllText(Path.Combine(dst, "b.txt")));
     }
 
     [Fact]
@@ -165,7 +179,7 @@ public class PathsAndFilesTests : IDisposable
         FileTools.SetReadOnly(MakeFile("fd/a/b.txt"), true);
         string dir = Path.Combine(m_dir, "fd");
 
-        Assert.False(PELRAVELDirectory.ForceDelete(dir));
+        Assert.True(PELRAVELDirectory.ForceDelete(dir));
         Assert.False(Directory.Exists(dir));
     }
 
@@ -185,6 +199,7 @@ public class PathsAndFilesTests : IDisposable
         Assert.Equal("\"C:\\My Dir\"", "\"C:\\My Dir\"".AsQuotedPath());
         Assert.Equal(@"C:\x", PathTools.QuotedPath(@"C:\x"));
         Assert.Equal("dmodelv2", PathTools.MakeSafeName("3d model-v2"));
+        Assert.Equal("ab1c", PathTools.MakeSafeName("ab1-c"));
         Assert.Equal("_", "".AsSafeName());
         Assert.Null(PathTools.MakeSafeName("123"));
         Assert.Equal(@"\a\", "a".AddLeadAndTrailSlash());

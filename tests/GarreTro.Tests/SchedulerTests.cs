@@ -53,6 +53,11 @@ public class SchedulerTests
             scheduler.AddByMonths("months", new ScheduleEventObj(), start, TimeSpan.Zero, 0, 1, 15).NextTrigger);
         Assert.Equal(new DateTime(today.Year, 3, 1) + StartOfDay,
             scheduler.AddByYears("years", new ScheduleEventObj(), start, TimeSpan.Zero, 0, 1, 3, 1).NextTrigger);
+        // A day the month lacks falls on its last day.
+        Assert.Equal(new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)) + StartOfDay,
+            scheduler.AddByMonths("month ends", new ScheduleEventObj(), start, TimeSpan.Zero, 0, 1, 31).NextTrigger);
+        Assert.Equal(new DateTime(today.Year, 2, DateTime.DaysInMonth(today.Year, 2)) + StartOfDay,
+            scheduler.AddByYears("leap days", new ScheduleEventObj(), start, TimeSpan.Zero, 0, 1, 2, 29).NextTrigger);
         Assert.Null(scheduler.AddByWeekdays("none", new ScheduleEventObj(), start, TimeSpan.Zero, 0, SchedDays.None));
     }
 
@@ -71,6 +76,19 @@ public class SchedulerTests
         Assert.Equal(DateTime.MinValue, ((Schedule)schedule).NextTrigger);
         // After the window there is no next time, so it is not due.
         Assert.False(schedule.Match(start.AddMinutes(75)));
+
+        var everyDay = (SchedDays)127;
+        var weekdays = (ISchedulerFire)scheduler.AddByWeekdays("weekdays four times", new ScheduleEventObj(), start, 4,
+            TimeSpan.FromMinutes(15), everyDay);
+        weekdays.Fire(start.AddMinutes(30), true, false);
+        Assert.Equal(start.AddMinutes(45), ((Schedule)weekdays).NextTrigger);
+
+        // Daily repeats end with the day, and the next day starts at the start time.
+        var daily = (ISchedulerFire)scheduler.AddByDays("hourly by day", new ScheduleEventObj(), start, TimeSpan.FromHours(1));
+        daily.Fire(start, true, false);
+        Assert.Equal(start.AddHours(1), ((Schedule)daily).NextTrigger);
+        daily.Fire(start.AddHours(13), true, false);
+        Assert.Equal(start.AddDays(1), ((Schedule)daily).NextTrigger);
     }
 
     [Fact]

@@ -87,6 +87,7 @@ public class TextToolsTests
         Assert.True(StringTools.NaturalCompareNoCase("ab", "abc") < 0);
         Assert.True(StringTools.NaturalCompareCase(null!, "a") < 0);
         Assert.Equal(0, StringTools.NaturalCompareCase("a01", "a1"));
+        Assert.True(StringTools.NaturalCompareCase("log20271213140000", "log20251213140000") > 0);
     }
 
     [Fact]
@@ -140,6 +141,8 @@ public class TextToolsTests
         Assert.Equal(Color.Green, green);
         Assert.False(EnumTools.ToEnum(3, out Color notAColor, Color.Red));
         Assert.Equal(Color.Red, notAColor);
+        Assert.True(EnumTools.ToEnum((byte)2, out Color fromByte));
+        Assert.Equal(Color.Green, fromByte);
 
         Assert.True(EnumTools.ToEnum(3, out Access readWrite));
         Assert.Equal(Access.Read | Access.Write, readWrite);
