@@ -70,12 +70,13 @@ public static class RemoteScreenTools {
         var width = child.ActualWidth;
 
         if (width > 1) {
-            // Leaves an explicit Width equal to the old ActualWidth, so an element that used Auto
-            // width no longer tracks its content.
+            // The old Width is put back, NaN for Auto, so the element keeps tracking its content
+            // or container.
+            var oldWidth = child.Width;
             child.Width = width + 1;
             child.UpdateLayout();
 
-            child.Width = width;
+            child.Width = oldWidth;
             child.UpdateLayout();
         }
     }
