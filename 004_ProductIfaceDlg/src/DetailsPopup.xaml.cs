@@ -66,8 +66,12 @@ namespace ProductIfaceDlg
                 return;
             }
 
-            // The popup becomes the tracked one unless a different tracked popup is still open; in
-            // that case this one is left untracked and is not set open again.
+            // A different tracked popup that is still open is closed first, so this one becomes
+            // the tracked one and each close button closes its own popup.
+            if (m_currentPopup != InfoPopup && m_currentPopup != null && m_currentPopup.IsOpen == true) {
+                m_currentPopup.IsOpen = false;
+            }
+
             if (!(m_currentPopup != InfoPopup && m_currentPopup != null && m_currentPopup.IsOpen == true)) {
                 // The flag makes the Opened event raised by setting IsOpen below return at once
                 // instead of running this logic again.
