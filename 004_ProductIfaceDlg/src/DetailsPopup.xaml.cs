@@ -72,14 +72,12 @@ namespace ProductIfaceDlg
                 m_currentPopup.IsOpen = false;
             }
 
-            if (!(m_currentPopup != InfoPopup && m_currentPopup != null && m_currentPopup.IsOpen == true)) {
-                // The flag makes the Opened event raised by setting IsOpen below return at once
-                // instead of running this logic again.
-                m_popupChanging = true;
-                m_currentPopup = InfoPopup;
-                InfoPopup.IsOpen = true;
-                m_popupChanging = false;
-            }
+            // The flag makes the Opened event raised by setting IsOpen below return at once
+            // instead of running this logic again.
+            m_popupChanging = true;
+            m_currentPopup = InfoPopup;
+            InfoPopup.IsOpen = true;
+            m_popupChanging = false;
         }
 
         private void InfoBrdrClose_Click(object sender, RoutedEventArgs e)
