@@ -33,11 +33,10 @@ public class BaseLogData : ILogData
         get
         {
             var dur = "";
-            bool isWrap = true;
             if (IncludeDuration)
             {
                 dur = EventTimer.GetDurationPadded(Duration, true, true);
-                if (isWrap && !String.IsNullOrWhiteSpace(dur))
+                if (!String.IsNullOrWhiteSpace(dur))
                     dur = $"({dur})";
             }
             return dur;
@@ -58,10 +57,7 @@ public class BaseLogData : ILogData
             if (ch >= ' ' && ch <= '~')
                 ret += $"{ch}";
             else
-            {
-                int ch2 = ch;
-                ret += $"[\\{ch2}]";
-            }
+                ret += $"[\\{(int)ch}]";
         }
 
         return ret;

@@ -51,7 +51,6 @@ public static class DateTimeExt
 
     public static bool DateIsInTheSameWeek(this DateTime date1, DateTime date2)
     {
-        System.Globalization.Calendar cal = System.Globalization.DateTimeFormatInfo.CurrentInfo.Calendar;
         DateTime firstDayOfWeek1 = FirstDayOfTheWeek(date1);
         DateTime firstDayOfWeek2 = FirstDayOfTheWeek(date2);
         return firstDayOfWeek1 == firstDayOfWeek2;

@@ -18,7 +18,7 @@ public class DebugLogger : LogSerializer, ILogger
     {
         string? prefix = null;
         // Debug is written with the "information" prefix; Informative gets no prefix.
-        switch ((LogLevel) (logData?.Level ?? LogLevel.Informative))
+        switch (logData?.Level ?? LogLevel.Informative)
         {
             case LogLevel.Debug: prefix = "information"; break;
             case LogLevel.Verbose: prefix = "verbose"; break;

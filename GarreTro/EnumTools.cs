@@ -33,7 +33,7 @@ namespace GarreTro
                     builder.Append(", ");
                 }
 
-                builder.Append(name.ToString());
+                builder.Append(name);
                 isFirst = false;
             }
 
@@ -168,8 +168,8 @@ namespace GarreTro
                 case "System.UInt32":
                     if( ! ( CheckSideFlags( (uint)value,
                                             v => v > 0,
-                                            ( v1, v2 ) => (uint)( v1 & v2 ),
-                                            ( v1, v2 ) => (uint)( v1 ^ v2 ),
+                                            ( v1, v2 ) => v1 & v2,
+                                            ( v1, v2 ) => v1 ^ v2,
                                             values ) ) )
                     {
                         return false;
@@ -180,8 +180,8 @@ namespace GarreTro
                 case "System.Int32":
                     if( ! ( CheckSideFlags( (int)value,
                                             v => v != 0,
-                                            ( v1, v2 ) => (int)( v1 & v2 ),
-                                            ( v1, v2 ) => (int)( v1 ^ v2 ),
+                                            ( v1, v2 ) => v1 & v2,
+                                            ( v1, v2 ) => v1 ^ v2,
                                             values ) ) )
                     {
                         return false;
@@ -192,8 +192,8 @@ namespace GarreTro
                 case "System.UInt64":
                     if( ! ( CheckSideFlags( (ulong)value,
                                             v => v > 0,
-                                            ( v1, v2 ) => (ulong)( v1 & v2 ),
-                                            ( v1, v2 ) => (ulong)( v1 ^ v2 ),
+                                            ( v1, v2 ) => v1 & v2,
+                                            ( v1, v2 ) => v1 ^ v2,
                                             values ) ) )
                     {
                         return false;
@@ -204,8 +204,8 @@ namespace GarreTro
                 case "System.Int64":
                     if( ! ( CheckSideFlags( (long)value,
                                             v => v != 0,
-                                            ( v1, v2 ) => (long)( v1 & v2 ),
-                                            ( v1, v2 ) => (long)( v1 ^ v2 ),
+                                            ( v1, v2 ) => v1 & v2,
+                                            ( v1, v2 ) => v1 ^ v2,
                                             values ) ) )
                     {
                         return false;
@@ -224,7 +224,6 @@ namespace GarreTro
 
         public static bool ToEnum<T>( string value, out T result, T defaultValue = default(T) ) where T : struct
         {
-            Type tEnum = typeof( T );
             if( ! typeof( T ).IsEnum )
             {
                 result = defaultValue;

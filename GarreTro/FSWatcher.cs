@@ -169,7 +169,7 @@ public class FSWatcher : IDisposable
             // A rename is dropped when either the old or new path is excluded.
             if (e.FullPath.Contains(excl) || e.OldFullPath.Contains(excl)) return;
         }
-        RaiseLogging($"{e.ChangeType.ToString()} - {e.OldName} - {e.Name}");
+        RaiseLogging($"{e.ChangeType} - {e.OldName} - {e.Name}");
         RaiseEvent(new FSEventArgs(e.ChangeType, e.FullPath, e.Name, e.OldFullPath, e.OldName));
     }
 

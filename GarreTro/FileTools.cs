@@ -78,7 +78,7 @@ namespace GarreTro
 			}
 			catch (Exception e)
 			{
-				LogMessage(FileToolsMsgType.Error, $"{pad}Failed to copy {srcPath}\n{e.ToString()}");
+				LogMessage(FileToolsMsgType.Error, $"{pad}Failed to copy {srcPath}\n{e}");
 			}
 		}
 
@@ -394,9 +394,7 @@ namespace GarreTro
 			if (File.Exists(FixLongPath(path)))
 			{
 				FileAttributes attrs = File.GetAttributes(FixLongPath(path));
-				bool state = ((attrs & FileAttributes.ReadOnly) == FileAttributes.ReadOnly);
-
-				return state;
+				return (attrs & FileAttributes.ReadOnly) == FileAttributes.ReadOnly;
 			}
 
 			return false;

@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using System.Text.RegularExpressions;
 using System.Collections.Generic;
 
 namespace GarreTro
@@ -33,15 +32,11 @@ namespace GarreTro
         #region RegexMatch
         public static bool RegexMatch(this string inputText, string pattern)
         {
-            string matchText;
-
-            return inputText.RegexMatch(pattern, out matchText);
+            return inputText.RegexMatch(pattern, out _);
         }
         public static bool RegexMatch(this string inputText, Regex patternRegex)
         {
-            string matchText;
-
-            return inputText.RegexMatch(patternRegex, out matchText);
+            return inputText.RegexMatch(patternRegex, out _);
         }
         /// <summary>
         /// A new Regex is built from the pattern on every call. Callers that match the same pattern
@@ -57,9 +52,7 @@ namespace GarreTro
         /// </summary>
         public static bool RegexMatch(this string inputText, Regex patternRegex, out string matchText)
         {
-            List<string> captures;
-
-            if (inputText.RegexCaptures(patternRegex, out matchText, out captures, 0))
+            if (inputText.RegexCaptures(patternRegex, out matchText, out _, 0))
                 return true;
             matchText = string.Empty;
             return false;
@@ -155,16 +148,12 @@ namespace GarreTro
         public static bool RegexCaptures(this string inputText, string pattern, out List<string> matches,
             int minCaptures = 0)
         {
-            string matchedText;
-
-            return inputText.RegexCaptures(pattern, out matchedText, out matches, minCaptures);
+            return inputText.RegexCaptures(pattern, out _, out matches, minCaptures);
         }
         public static bool RegexCaptures(this string inputText, Regex patternRegex,
             out List<string> matches, int minCaptures = 0)
         {
-            string matchedText;
-
-            return inputText.RegexCaptures(patternRegex, out matchedText, out matches, minCaptures);
+            return inputText.RegexCaptures(patternRegex, out _, out matches, minCaptures);
         }
         public static bool RegexCaptures(this string inputText, string pattern,
             out string matchText, out List<string> captures, int minCaptures = 0)

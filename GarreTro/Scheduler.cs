@@ -467,9 +467,7 @@ namespace GarreTro
             bool enableRepeats, bool useEndTime, bool useRepeatCount,
             TimeSpan retryInterval, int retryCount)
         {
-            ScheduleByTimeInterval schedule = null;
-            
-            schedule = new ScheduleByTimeInterval(
+            ScheduleByTimeInterval schedule = new ScheduleByTimeInterval(
                 this, name, eventObj, startTime, endTime, repeatCount,
                 repeatInterval, enableRepeats, useEndTime, useRepeatCount, retryInterval, retryCount);
 

@@ -28,25 +28,23 @@ namespace GarreTro
             ThreadPriority priority = ThreadPriority.Normal)
         {
             EventTimer duration = new EventTimer();
-            Action continueWithAction = new Action(() =>
+            Action continueWithAction = () =>
             {
                 duration.Stop();
                 Duration = duration.GetDurationTrim(false, true);
                 completeAction?.Invoke();
-            });
-            Action<Action, string> threadWrapperAction = new Action<Action, string>((action, title) =>
+            };
+            Action<Action, string> threadWrapperAction = (action, title) =>
             {
                 ThreadPriority prevPriority = Thread.CurrentThread.Priority;
-                string prevName = Thread.CurrentThread.Name;
 
                 Thread.CurrentThread.Priority = priority;
-                // The thread name is set and not restored. A pool thread's Name can be assigned
-                // only once, so reusing that thread throws InvalidOperationException here.
+                // The thread name is set and not restored.
                 Thread.CurrentThread.Name = "TaskRunner " + title;
                 try { action?.Invoke(); }
                 // The priority is restored even if the action throws.
                 finally { Thread.CurrentThread.Priority = prevPriority; }
-            });
+            };
             List<Task> tasks = new List<Task>();
 
             foreach(Action action in m_actions)
@@ -60,7 +58,7 @@ namespace GarreTro
             // completeAction run later on a pool thread, and only if no action failed, as in
             // sequential mode.
             if (m_multiThreaded)
-                Task.WhenAll(tasks.ToArray()).ContinueWith(antecedant => threadWrapperAction(continueWithAction, "Continue"), TaskContinuationOptions.OnlyOnRanToCompletion);
+                Task.WhenAll(tasks).ContinueWith(antecedant => threadWrapperAction(continueWithAction, "Continue"), TaskContinuationOptions.OnlyOnRanToCompletion);
             else
             { 
                 continueWithAction?.Invoke();
