@@ -47,7 +47,7 @@ namespace GarreTro {
             : this(GetDefaultBaseDir(useAppData, forceOldSystem), GetDefaultFileName(), baseTitle) { }
 
 
-        private readonly object m_wasDisposed = new object();
+        private readonly object m_disposeLock = new object();
         public ApplicationEx(string filePath, string? fileNamePrefix = null, string? baseTitle = null) {
             // A null prefix falls back to the executable name, so log, exception and flag names
             // follow the exe.
@@ -188,9 +188,7 @@ namespace GarreTro {
         /// </summary>
         private static PropertyInfo? GetAppExInst() {
 
-            PropertyInfo? propInfoApp = GetProperty(Application.Current, typeof(ApplicationEx));
-
-            return propInfoApp;
+            return GetProperty(Application.Current, typeof(ApplicationEx));
         }
 
 
@@ -202,13 +200,13 @@ namespace GarreTro {
             PropertyInfo? propInfoApp = GetAppExInst();
             if (propInfoApp == null) return string.Empty;
             // GetValue(null) works only for a static property; an instance property throws here.
-            object? instanceSP = propInfoApp.GetValue(null);
-            if (instanceSP == null) return string.Empty;
+            object? instance = propInfoApp.GetValue(null);
+            if (instance == null) return string.Empty;
 
-            PropertyInfo? propInfoUserBasePath = GetProperty(instanceSP, propertyName, typeof(string));
-            if (propInfoUserBasePath == null) return string.Empty;
+            PropertyInfo? propInfo = GetProperty(instance, propertyName, typeof(string));
+            if (propInfo == null) return string.Empty;
 
-            object? retVal = propInfoUserBasePath.GetValue(instanceSP);
+            object? retVal = propInfo.GetValue(instance);
 
             return retVal as string ?? string.Empty ;
         }
@@ -217,8 +215,8 @@ namespace GarreTro {
         /// Falls back to userFolder when no ApplicationEx is reachable or its UserPath is empty.
         /// </summary>
         public static string GetFilePath(string userFolder) {
-            string userBasePath = GetStringProperty("UserPath");
-            return string.IsNullOrEmpty(userBasePath) ? userFolder : userBasePath;
+            string userPath = GetStringProperty("UserPath");
+            return string.IsNullOrEmpty(userPath) ? userFolder : userPath;
         }
 
         public static string BuildFromBasePath(string userFolder, params string[] args) {
@@ -245,7 +243,7 @@ namespace GarreTro {
         protected virtual void Dispose(bool disposing) {
             // The lock serializes concurrent Dispose calls. The finalizer path does nothing,
             // because SingleInstance is a managed object.
-            lock (m_wasDisposed) {
+            lock (m_disposeLock) {
                 if (disposing) {
                     // dispose-only, i.e. non-finalizable logic
                     SingleInstance?.Dispose();

@@ -10,11 +10,11 @@ public static class FileDialog {
         // Empty input starts the dialog at the drive root.
         if (string.IsNullOrWhiteSpace(targetFile)) targetFile = "C:\\";
 
-        var tagetDir = Path.GetDirectoryName(targetFile);
+        var targetDir = Path.GetDirectoryName(targetFile);
         // Only an existing directory becomes the start folder; otherwise the whole string stays as
         // the proposed file name.
-        if (!string.IsNullOrWhiteSpace(tagetDir) && Directory.Exists(tagetDir)) {
-            fileDialog.InitialDirectory = tagetDir;
+        if (!string.IsNullOrWhiteSpace(targetDir) && Directory.Exists(targetDir)) {
+            fileDialog.InitialDirectory = targetDir;
             targetFile = Path.GetFileName(targetFile);
         }
 
@@ -45,9 +45,9 @@ public static class FileDialog {
         var targetFile = startFile;
         if (string.IsNullOrWhiteSpace(targetFile)) targetFile = "C:\\";
 
-        var tagetDir = Path.GetDirectoryName(targetFile);
-        if (!string.IsNullOrWhiteSpace(tagetDir) && Directory.Exists(tagetDir)) {
-            fileDialog.InitialDirectory = tagetDir;
+        var targetDir = Path.GetDirectoryName(targetFile);
+        if (!string.IsNullOrWhiteSpace(targetDir) && Directory.Exists(targetDir)) {
+            fileDialog.InitialDirectory = targetDir;
             targetFile = Path.GetFileName(targetFile);
         }
 

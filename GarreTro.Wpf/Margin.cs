@@ -35,8 +35,8 @@ public static class Margin {
         obj.SetValue(LeftProperty, value);
 
         if (obj is FrameworkElement elem) {
-            var difference = elem.Margin;
-            elem.Margin = new Thickness(value, difference.Top, difference.Right, difference.Bottom);
+            var margin = elem.Margin;
+            elem.Margin = new Thickness(value, margin.Top, margin.Right, margin.Bottom);
         }
     }
 
@@ -64,8 +64,8 @@ public static class Margin {
         obj.SetValue(TopProperty, value);
 
         if (obj is FrameworkElement elem) {
-            var difference = elem.Margin;
-            elem.Margin = new Thickness(difference.Left, value, difference.Right, difference.Bottom);
+            var margin = elem.Margin;
+            elem.Margin = new Thickness(margin.Left, value, margin.Right, margin.Bottom);
         }
     }
 
@@ -94,8 +94,8 @@ public static class Margin {
         if (obj is not FrameworkElement elem)
             return;
 
-        var difference = elem.Margin;
-        elem.Margin = new Thickness(difference.Left, difference.Top, value, difference.Bottom);
+        var margin = elem.Margin;
+        elem.Margin = new Thickness(margin.Left, margin.Top, value, margin.Bottom);
     }
 
     private static void OnRightChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args) {
@@ -125,8 +125,8 @@ public static class Margin {
         if (obj is not FrameworkElement elem)
             return;
 
-        var difference = elem.Margin;
-        elem.Margin = new Thickness(difference.Left, difference.Top, difference.Right, value);
+        var margin = elem.Margin;
+        elem.Margin = new Thickness(margin.Left, margin.Top, margin.Right, value);
     }
 
     private static void OnBottomChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args) {

@@ -38,10 +38,10 @@ public static class RemoteScreenTools {
     }
 
     private static void RefreshWindow(Window window, bool includeChildren) {
-        var newWidthdth = window.ActualWidth;
+        var width = window.ActualWidth;
 
         // Windows narrower than 2 pixels are left alone, treated as not yet laid out.
-        if (newWidthdth > 1) {
+        if (width > 1) {
             var sizeToContent = window.SizeToContent;
             // SizeToContent would override the explicit Width, so it is switched to Manual and
             // restored afterward.
@@ -49,10 +49,10 @@ public static class RemoteScreenTools {
 
             // Widening by 1 pixel then restoring forces two real layout passes, which makes the
             // remote session repaint.
-            window.Width = newWidthdth + 1;
+            window.Width = width + 1;
             window.UpdateLayout();
 
-            window.Width = newWidthdth;
+            window.Width = width;
             window.UpdateLayout();
             window.SizeToContent = sizeToContent;
         }

@@ -36,8 +36,8 @@ public class ValueExt : MarkupExtension {
         if (currentValue == DependencyProperty.UnsetValue || currentValue == null) return currentValue;
 
         // another markup extension with less priority, resolve this markup extension first (eg. AutoProxy) 
-        if (currentValue is MarkupExtension)
-            return ((MarkupExtension)currentValue).ProvideValue(serviceProvider);
+        if (currentValue is MarkupExtension markupExtension)
+            return markupExtension.ProvideValue(serviceProvider);
 
         // attempt to convert the value to the target type
         if (targetProperty.PropertyType.IsInstanceOfType(currentValue))
