@@ -144,12 +144,11 @@ namespace ProductIfaceDlg
 				return;
 			IEnumerable<SkinResourceDictionary> dictionaries = InternalResources.MergedDictionaries.OfType<SkinResourceDictionary>();
 			SkinResourceDictionary skinResourceDictionary = dictionaries.FirstOrDefault();
-			if (skinResourceDictionary != null && skinResourceDictionary is SkinResourceDictionary)
+			if (skinResourceDictionary != null)
 			{
-				SkinResourceDictionary srcDict = skinResourceDictionary;
 				// App.Skin must be set before UpdateSource, which reads it to choose the URI.
 				App.Skin = skin;
-				srcDict.UpdateSource();
+				skinResourceDictionary.UpdateSource();
 			}
 		}
 		
@@ -188,13 +187,11 @@ namespace ProductIfaceDlg
 					uri = null;
 					break;
 			}
-			var source = uri;
 			// Skipping the assignment when the URI is equal avoids reloading the same dictionary
 			// on every setter call.
-			bool flag = source != null && base.Source != source;
-			if (flag)
+			if (uri != null && base.Source != uri)
 			{
-				base.Source = source;
+				base.Source = uri;
 			}
 		}
 	}

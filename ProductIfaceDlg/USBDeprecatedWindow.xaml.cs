@@ -33,7 +33,7 @@ namespace ProductIfaceDlg
             {
                 // The setter does nothing if DataContext is not the view model, so the product id
                 // is silently dropped.
-                if ((DataContext as USBDeprecatedViewModel) is { } dataContext)
+                if (DataContext is USBDeprecatedViewModel dataContext)
                 {
                     dataContext.ProductId = value;
                 }
