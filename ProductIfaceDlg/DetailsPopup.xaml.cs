@@ -18,12 +18,11 @@ namespace ProductIfaceDlg
                 {
                     DefaultValue = "",
                     PropertyChangedCallback = (d, e) => {
-                        var instance = d as DetailsPopup;
-                        if (instance != null) {
+                        if (d is DetailsPopup instance) {
                             // Only string values are copied, so a null value leaves the text box
                             // unchanged.
-                            if (e.NewValue is string pT)
-                                instance.DetailsTextBlock.Text = pT;
+                            if (e.NewValue is string text)
+                                instance.DetailsTextBlock.Text = text;
                         }
                     }  // PropertyChangedCallback
                 });  // DependencyProperty.Register(details popup info text)
